@@ -3,6 +3,7 @@ using Sdp;
 using Gtk;
 using Gdk;
 using System.Diagnostics;
+using Device = Sdp.Device;
 
 namespace ATUK
 {
