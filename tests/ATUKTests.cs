@@ -78,8 +78,6 @@ public class ATUKTests
 	[Fact]
 	public void TableAndStatusShowReadiness()
 	{
-		SetDevices();
-		Launch(dialog => Assert.Equal("No devices have been found by Snapdragon Profiler!", Shown(dialog)));
 		SetDevices(SETTING_UP, READY);
 		Launch(dialog => Assert.StartsWith("Model 0;Not Ready;Model 1;Ready;One or more devices are ready", Shown(dialog)));
 		SetDevices(SETTING_UP);
@@ -89,12 +87,12 @@ public class ATUKTests
 	[Fact]
 	public void DeviceListChangedRefreshesUntilOk()
 	{
-		SetDevices();
+		SetDevices(READY);
 		TreeView treeView = null;
 		Launch(dialog => {
-			SetDevices(READY);
+			SetDevices();
 			SdpApp.EventsManager.DeviceEvents.RaiseDeviceListChanged();
-			Assert.StartsWith("Model 0;Ready;One or more", Shown(dialog));
+			Assert.StartsWith("No devices have been found", Shown(dialog));
 			treeView = All(dialog).OfType<TreeView>().Single();
 		});
 		var model = treeView.Model;
