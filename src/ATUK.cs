@@ -26,9 +26,6 @@ namespace ATUK
 
 			dialog.AddButton("OK", ResponseType.Ok);
 
-			VBox vbox = new VBox ();
-			vbox.Show();
-
 			Gtk.Button linkButton = new Gtk.Button ("Get it now!");
 			var color = new Gdk.Color (159, 204, 59);
 			linkButton.ModifyBg (StateType.Normal, color);             
@@ -115,9 +112,7 @@ namespace ATUK
 				bool oneReady = false; 
 				foreach (Device device in deviceList)
 				{
-					string name = device.GetName ();
 					string fullName = device.GetDeviceAttributes ().GetProductModel ();
-					string ip = device.GetIP ();
 
 					String readyString = null;
 					DeviceConnectionState state = device.GetDeviceState();

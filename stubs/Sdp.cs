@@ -59,8 +59,6 @@ namespace Sdp
 			m_state = state;
 		}
 
-		public string GetName() => m_attributes.m_productModel;
-		public string GetIP() => "";
 		public DeviceAttributes GetDeviceAttributes() => m_attributes;
 		public DeviceConnectionState GetDeviceState() => m_state;
 	}
